@@ -1,0 +1,20 @@
+/// <summary>
+/// Plain lazy singleton with no locking; meant for use from the main thread only.
+/// </summary>
+public class Singleton<T> where T : class, new()
+{
+    private static T instance;
+
+    public static T Instance
+    {
+        get
+        {
+            if (instance == null)
+            {
+                instance = new T();
+            }
+
+            return instance;
+        }
+    }
+}
