@@ -1,7 +1,5 @@
 using System;
 using ByteDance.Union;
-using Common.Runtime;
-using Networks;
 using UnityEngine;
 using UnityEngine.UI;
 
@@ -43,7 +41,7 @@ public class ADManager
     public ADManager()
     {
         Debug.Log("加载视频....1.....");
-        Singeton<AdFunctionScript>.Instance.LoadNormalRewardAdV(() =>
+        Singleton<AdFunctionScript>.Instance.LoadNormalRewardAdV(() =>
         {
             Debug.Log("加载成功...");
         }, () =>
@@ -51,8 +49,8 @@ public class ADManager
             Debug.Log("加载失败...");
         });
         Debug.Log("加载视频....2.....");
-        Singeton<AdFunctionScript>.Instance.LoadInterstitalAd();
-        Singeton<AdFunctionScript>.Instance.LoadNormalFullscreenV();
+        Singleton<AdFunctionScript>.Instance.LoadInterstitalAd();
+        Singleton<AdFunctionScript>.Instance.LoadNormalFullscreenV();
     }
 
     /// <summary>
@@ -106,7 +104,7 @@ public class ADManager
 
             isShowVideo = false;
         };
-        Singeton<AdFunctionScript>.Instance.ShowRewardAd(AdSucceedCallback, AdFailedCallback);
+        Singleton<AdFunctionScript>.Instance.ShowRewardAd(AdSucceedCallback, AdFailedCallback);
     }
 
 
@@ -147,7 +145,7 @@ public class ADManager
                 fail?.Invoke();
             }
         };
-        Singeton<AdFunctionScript>.Instance.ShowFullscreenAd(succAction, failAction);
+        Singleton<AdFunctionScript>.Instance.ShowFullscreenAd(succAction, failAction);
     }
 
     /// <summary>
@@ -196,7 +194,7 @@ public class ADManager
                 fail?.Invoke();
             }
         };
-        Singeton<AdFunctionScript>.Instance.ShowInterstitalAd(succAction, failAction);
+        Singleton<AdFunctionScript>.Instance.ShowInterstitalAd(succAction, failAction);
     }
 
     /// <summary>
@@ -271,7 +269,7 @@ public class ADManager
         {
             Debug.Log("-->主动banner");
             isShowBanner = true;
-            Singeton<AdFunctionScript>.Instance.ShowBanner(index);
+            Singleton<AdFunctionScript>.Instance.ShowBanner(index);
         }
     }
 
@@ -279,7 +277,7 @@ public class ADManager
     {
         Debug.Log("-->主动摧毁banner ");
         isShowBanner = false;
-                Singeton<AdFunctionScript>.Instance.DestroyBannerAd();
+                Singleton<AdFunctionScript>.Instance.DestroyBannerAd();
         
     }
 }

@@ -1,5 +1,4 @@
 using System;
-using Common.Runtime;
 using UnityEngine;
 
 /// <summary>

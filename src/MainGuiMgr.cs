@@ -416,7 +416,7 @@ public class MainGuiMgr : MonoBehaviour
     /// <summary>
     /// 关闭所有界面
     /// </summary>
-    public void CloseAllPage(List<UIType> uITypes)
+    public void CloseAllPage(List<UIType> uITypes = null)
     {
         List<PageBase> list = new List<PageBase>();
         // Copied because CloseUI changes activePages while the loop runs.

@@ -285,7 +285,7 @@ public class Player : Actor
     /// 到达指定的
     /// </summary>
     /// <param name="action"></param>
-    public void ToUpStand(Action action)
+    public void ToUpStand(Action action = null)
     {
         // The idle loop has to stop before the climb, or a random idle clip would cut over the Fly
         // clip.

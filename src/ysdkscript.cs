@@ -1,4 +1,3 @@
-using Networks;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
