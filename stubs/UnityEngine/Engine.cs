@@ -30,6 +30,10 @@ namespace UnityEngine
         // 清空场景、时间与资源缓存（测试之间用）
         public static void Reset()
         {
+            foreach (GameObject go in new List<GameObject>(roots))
+            {
+                DestroyNow(go);
+            }
             roots.Clear();
             behaviours.Clear();
             coroutines.Clear();
