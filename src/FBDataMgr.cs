@@ -1,0 +1,6 @@
+/// <summary>
+/// 副本（关卡）表
+/// </summary>
+public class FBDataMgr : DataSingleton<FBDataMgr, FBData, int>
+{
+}
