@@ -16,6 +16,8 @@ public class Actor : MonoBehaviour
     {
         anim = gameObject.transform.Find("Model").GetComponent<Animator>();
         animationClips = this.anim.runtimeAnimatorController.animationClips;
+        animEvent = anim.gameObject.AddComponent<AnimEvent>();
+        animEvent.Init();
     }
     
     public virtual void Reset()

@@ -44,14 +44,14 @@ public class UIGrid : MonoBehaviour
         // Difference between wanted and existing children: with 3 children, count 5 gives 2 and
         // creates two clones, while count 2 gives -1 and keeps only the first two active.
         int originCount = count - transform.childCount;
-        if (originCount == 0)
+        if (originCount >= 0)
         {
             for (int i = 0; i < transform.childCount; i++)
             {
                 transform.GetChild(i).gameObject.SetActive(true);
             }
         }
-        else if (originCount >= 0)
+        if (originCount > 0)
         {
             for (int i = 0; i < originCount; i++)
             {

@@ -45,8 +45,14 @@ public class realNameATT : MonoBehaviour {
             return;
         }   
 
-        // Consent was given in an earlier session, so the SDK starts at once and the gate closes.
+        // Consent was given in an earlier session, so the SDK starts at once; the gate closes once
+        // the real name is verified, else it shows the ID form.
         ysdkscript.ins.initysdk();
+        if(!isRealNameEd()){
+            yinsi.SetActive(false);
+            realname.SetActive(true);
+            return;
+        }
         gameObject.SetActive(false) ;        
 
     }
