@@ -3,21 +3,11 @@ using UnityEngine.UI;
 /// <summary>
 /// 安卓相关功能
 /// </summary>
-public class AndroidMgr
+public class AndroidMgr : Singleton<AndroidMgr>
 {
-    private static AndroidMgr _ins;
-
     public static AndroidMgr Ins
     {
-        get
-        {
-            if (_ins == null)
-            {
-                _ins = new AndroidMgr();
-            }
-
-            return _ins;
-        }
+        get { return Instance; }
     }
 
     /// <summary>

@@ -476,11 +476,6 @@ namespace UnityEngine
             this.sceneName = sceneName;
         }
 
-        public float progress
-        {
-            get { return isDone ? 1f : 0.9f; }
-        }
-
         // 每帧开始时调用；返回 true 表示完成
         internal virtual bool Tick()
         {

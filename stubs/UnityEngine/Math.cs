@@ -48,10 +48,6 @@ namespace UnityEngine
             this.z = z;
         }
 
-        public Vector3(float x, float y) : this(x, y, 0)
-        {
-        }
-
         public static Vector3 zero
         {
             get { return new Vector3(0, 0, 0); }
@@ -148,8 +144,6 @@ namespace UnityEngine
 
     public static class Mathf
     {
-        public const float PI = (float)Math.PI;
-
         public static float Clamp01(float value)
         {
             return value < 0 ? 0 : value > 1 ? 1 : value;
@@ -158,11 +152,6 @@ namespace UnityEngine
         public static float Lerp(float a, float b, float t)
         {
             return a + (b - a) * Clamp01(t);
-        }
-
-        public static float Sin(float f)
-        {
-            return (float)Math.Sin(f);
         }
 
         public static float Pow(float f, float p)

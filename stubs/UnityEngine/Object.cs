@@ -100,10 +100,6 @@ namespace UnityEngine
         internal bool dontDestroy;
         public Transform transform { get; internal set; }
 
-        public GameObject() : this("New Game Object")
-        {
-        }
-
         public GameObject(string name) : this(name, false, false)
         {
         }
@@ -279,7 +275,6 @@ namespace UnityEngine
         public Transform parent
         {
             get { return parentTransform; }
-            set { SetParent(value); }
         }
 
         public int childCount

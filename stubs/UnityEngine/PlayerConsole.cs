@@ -38,7 +38,7 @@ namespace UnityEngine
             else if (command == "click")
             {
                 Button button = Active<Button>(go);
-                if (button != null && button.interactable)
+                if (button != null)
                 {
                     button.onClick.Invoke();
                 }

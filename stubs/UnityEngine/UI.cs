@@ -122,12 +122,7 @@ namespace UnityEngine.UI
         public float fillAmount = 1;
     }
 
-    public class Selectable : UIBehaviour
-    {
-        public bool interactable = true;
-    }
-
-    public class Button : Selectable
+    public class Button : UIBehaviour
     {
         [Serializable]
         public class ButtonClickedEvent : Events.UnityEvent
@@ -137,7 +132,7 @@ namespace UnityEngine.UI
         public ButtonClickedEvent onClick = new ButtonClickedEvent();
     }
 
-    public class InputField : Selectable
+    public class InputField : UIBehaviour
     {
         [Serializable]
         public class SubmitEvent : Events.UnityEvent<string>
