@@ -160,7 +160,7 @@ public class RuleTests
             Assert.Equal(1, first);
             Assert.Equal(1, second);
             Assert.True(run.IsOpen(UIType.PageSetting));
-            Assert.Single(Enumerable.Range(0, MainGuiMgr.Ins.transform.childCount).Where(i => MainGuiMgr.Ins.transform.GetChild(i).name == "PageSetting"));
+            Assert.Single(Enumerable.Range(0, MainGuiMgr.Ins.transform.childCount), i => MainGuiMgr.Ins.transform.GetChild(i).name == "PageSetting");
         }
     }
 
