@@ -174,7 +174,7 @@ namespace UnityEngine
                 b.awoken = true;
                 Send(b, "Awake");
             }
-            if (b.enabled && !b.onEnableCalled && b.gameObject.activeInHierarchy)
+            if (b.isActiveAndEnabled && !b.onEnableCalled)
             {
                 b.onEnableCalled = true;
                 Send(b, "OnEnable");
@@ -190,19 +190,6 @@ namespace UnityEngine
             }
             StopCoroutines(b, null);
             if (b.onEnableCalled)
-            {
-                b.onEnableCalled = false;
-                Send(b, "OnDisable");
-            }
-        }
-
-        internal static void SetEnabledState(Behaviour b, bool value)
-        {
-            if (value)
-            {
-                Activate(b);
-            }
-            else if (b.onEnableCalled)
             {
                 b.onEnableCalled = false;
                 Send(b, "OnDisable");
@@ -353,7 +340,6 @@ namespace UnityEngine
     {
         private static float scale = 1;
         public static float deltaTime { get; private set; }
-        public static float unscaledDeltaTime { get; private set; }
         public static float time { get; private set; }
         public static float realtimeSinceStartup { get; private set; }
         internal static int frameCount;
@@ -367,7 +353,6 @@ namespace UnityEngine
         internal static void Advance(float dt)
         {
             frameCount++;
-            unscaledDeltaTime = dt;
             deltaTime = dt * scale;
             time += deltaTime;
             realtimeSinceStartup += dt;
@@ -376,7 +361,7 @@ namespace UnityEngine
         internal static void Reset()
         {
             scale = 1;
-            deltaTime = unscaledDeltaTime = time = realtimeSinceStartup = 0;
+            deltaTime = time = realtimeSinceStartup = 0;
             frameCount = 0;
         }
     }

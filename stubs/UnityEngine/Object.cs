@@ -59,11 +59,6 @@ namespace UnityEngine
             return instanceId;
         }
 
-        public override string ToString()
-        {
-            return name + " (" + GetType().Name + ")";
-        }
-
         public static T Instantiate<T>(T original) where T : Object
         {
             return (T)Prefab.Instantiate(original);
@@ -213,24 +208,7 @@ namespace UnityEngine
         internal bool started;
         internal bool onEnableCalled;
 
-        public bool enabled
-        {
-            get { return m_Enabled; }
-            set
-            {
-                if (m_Enabled == value)
-                {
-                    return;
-                }
-                m_Enabled = value;
-                if (awoken && gameObject.activeInHierarchy)
-                {
-                    Engine.SetEnabledState(this, value);
-                }
-            }
-        }
-
-        public bool isActiveAndEnabled
+        internal bool isActiveAndEnabled
         {
             get { return m_Enabled && !destroyed && gameObject.activeInHierarchy; }
         }

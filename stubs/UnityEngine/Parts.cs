@@ -155,30 +155,13 @@ namespace UnityEngine
 
     public class Texture2D : Object
     {
-        public int width;
-        public int height;
-
-        // 只读 PNG 头里的宽高
-        internal static Texture2D FromPng(byte[] data)
-        {
-            Texture2D tex = new Texture2D();
-            if (data.Length >= 24)
-            {
-                tex.width = data[16] << 24 | data[17] << 16 | data[18] << 8 | data[19];
-                tex.height = data[20] << 24 | data[21] << 16 | data[22] << 8 | data[23];
-            }
-            return tex;
-        }
     }
 
     public class Sprite : Object
     {
-        public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot)
         {
-            return new Sprite { texture = texture, rect = rect, name = texture == null ? "" : texture.name };
+            return new Sprite { name = texture == null ? "" : texture.name };
         }
     }
 
@@ -189,11 +172,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
     }
 
