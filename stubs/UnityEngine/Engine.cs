@@ -223,17 +223,9 @@ namespace UnityEngine
             }
         }
 
-        internal static void Destroy(Object obj, bool now)
+        internal static void Destroy(Object obj)
         {
-            if (obj == null)
-            {
-                return;
-            }
-            if (now)
-            {
-                DestroyNow(obj);
-            }
-            else if (!toDestroy.Contains(obj))
+            if (obj != null && !toDestroy.Contains(obj))
             {
                 toDestroy.Add(obj);
             }

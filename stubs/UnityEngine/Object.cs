@@ -72,7 +72,7 @@ namespace UnityEngine
         // 与 Unity 一样在帧末销毁
         public static void Destroy(Object obj)
         {
-            Engine.Destroy(obj, false);
+            Engine.Destroy(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
