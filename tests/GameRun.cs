@@ -19,8 +19,8 @@ public sealed class GameRun : IDisposable
     public readonly StringWriter log = new StringWriter();
     private readonly TextWriter console = Console.Out;
 
-    // dataPath 为 null 时用新的存档目录；configure 在第一帧之前改 GameConfig
-    public GameRun(string dataPath = null, Action<GameConfig> configure = null)
+    // dataPath 为 null 时用新的存档目录；configure 在第一帧之前改 GameConfig；scene 是播放器的参数
+    public GameRun(string dataPath = null, Action<GameConfig> configure = null, string scene = "Main")
     {
         Engine.Reset();
         foreach (KeyValuePair<FieldInfo, object> f in initial)
@@ -30,7 +30,7 @@ public sealed class GameRun : IDisposable
         this.dataPath = dataPath ?? Path.Combine(Path.GetTempPath(), "typing-race-test-" + Guid.NewGuid().ToString("N"));
         Environment.SetEnvironmentVariable("PERSISTENT_DATA_PATH", this.dataPath);
         Console.SetOut(log);
-        Engine.LoadScene("Main");
+        Engine.LoadScene(scene);
         configure?.Invoke(GameMgr.Instance.gameConfig);
     }
 

@@ -169,25 +169,23 @@ public class MetaTests
     [Fact]
     public void Job15_AdTestHooksShowEachAd()
     {
-        using (GameRun run = new GameRun())
+        using (GameRun run = new GameRun(null, null, "AdTest"))
         {
-            run.Boot();
-            Gamecontrol hooks = new GameObject("hooks").AddComponent<Gamecontrol>();
             run.Step(0.1f);
-            Func<Action, string> call = a =>
+            Func<string, string> click = b =>
             {
                 int start = run.log.ToString().Length;
-                a();
+                Assert.Equal("", run.Do("click AdTest/" + b));
                 run.Step(0.5f);
                 return run.log.ToString().Substring(start);
             };
-            Assert.Contains("视频回调成功！！！", call(hooks.watchvideo));
-            Assert.Contains("[Ad] 全屏视频：已关闭", call(hooks.watchfullvideo));
+            Assert.Contains("视频回调成功！！！", click("watchvideo"));
+            Assert.Contains("[Ad] 全屏视频：已关闭", click("watchfullvideo"));
             Assert.Equal(1, Time.timeScale);
-            Assert.Contains("[Ad] 关闭 banner", call(hooks.desbanner));
-            Assert.Contains("[Ad] 显示 banner 1", call(hooks.watchbanner));
-            Assert.DoesNotContain("[Ad] 显示 banner", call(hooks.watchbanner));
-            Assert.Contains("插屏成功", call(hooks.watchinstall));
+            Assert.Contains("[Ad] 关闭 banner", click("desbanner"));
+            Assert.Contains("[Ad] 显示 banner 1", click("watchbanner"));
+            Assert.DoesNotContain("[Ad] 显示 banner", click("watchbanner"));
+            Assert.Contains("插屏成功", click("watchinstall"));
         }
     }
 

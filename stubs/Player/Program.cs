@@ -1,6 +1,7 @@
-// Stand-in for the Unity player: loads the game's scripts and its first scene (Scenes/Main),
-// then runs frames in real time (about 30 a second) until Application.Quit or the end of
-// standard input, carrying out one command a line between frames (see PlayerConsole).
+// Stand-in for the Unity player: loads the game's scripts and its first scene (Scenes/Main, or
+// the one its first argument names), then runs frames in real time (about 30 a second) until
+// Application.Quit or the end of standard input, carrying out one command a line between
+// frames (see PlayerConsole).
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
@@ -10,7 +11,7 @@ using UnityEngine;
 
 public static class Program
 {
-    public static void Main()
+    public static void Main(string[] args)
     {
         Console.OutputEncoding = System.Text.Encoding.UTF8;
         Assembly.Load("Game");
@@ -27,7 +28,7 @@ public static class Program
         reader.IsBackground = true;
         reader.Start();
 
-        Engine.LoadScene("Main");
+        Engine.LoadScene(args.Length > 0 ? args[0] : "Main");
         Stopwatch clock = Stopwatch.StartNew();
         double last = 0;
         while (!Engine.quitRequested && !commands.IsCompleted)
