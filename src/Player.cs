@@ -788,13 +788,11 @@ public class Player : Actor
         // The stun time is also stored in milliseconds.
         float iceTime = float.Parse(DataSingleton<ConstantDataMgr, ConstantData, string>.Instance.GetDataById("dizziness").value) / 1000.0f;
         fsm.changeState(PlayeState.Giddiness);
+        RecycleSkillGo(2);
         Tools.PlayEffectByName("ef_player_stun", Vector3.zero, Vector3.zero, gameObject, -1, (obj) =>
         {
             AddSkillGo(2, obj);
         }, true);
-        // This runs right after the load call; if the effect callback has already run, the new
-        // effect is sent back at once.
-        RecycleSkillGo(2);
         humAnimtor.Play("GetBlack");
         giddinessIe = StartCoroutine(Tools.DelayDeal(iceTime, () =>
         {

@@ -63,6 +63,22 @@ public class MatchTests
         }
     }
 
+    [Fact]
+    public void ASecondStunShowsItsEffectOnThePlayerAgain()
+    {
+        using (GameRun run = Race())
+        {
+            for (int i = 0; i < 2; i++)
+            {
+                run.MainPlayer.UseBoxSkill(2, null);
+                run.Step(0.5f);
+                Assert.Contains("Player01(Clone)/ef_player_stun(Clone): ParticleSystem", run.Do("show MapMgr"));
+                Assert.True(run.Until(() => State(run.MainPlayer) == PlayeState.Idle, 3));
+                Assert.DoesNotContain("ef_player_stun", run.Do("show MapMgr"));
+            }
+        }
+    }
+
     [Theory]
     [InlineData(0, "好你", false, "你好")] // a wrong first character on a plain box removes nothing
     [InlineData(1, "大x果", true, "苹果")] // a partial word removes only up to the first wrong plain box

@@ -85,11 +85,11 @@ public class PlayTests
             run.StartRound();
             Assert.Equal("", run.Type(""));
             Assert.Contains("请输入文字!", run.log.ToString());
-            Assert.Contains("m_grid/item(Clone)/word: Text \"你\"", run.Do("show UI/PageGame/m_grid"));
+            Assert.Contains("m_grid/item(Clone)/word: Text \"你\"", run.Do("show UI/PageGame/m_Input/m_grid"));
             run.Type("你好");
             Assert.True(run.Until(() => run.MainPlayer.boxCorl.GetBoxActorCount() == 11 && !run.MainPlayer.IsFly(), 5));
-            Assert.Contains("item(Clone)/word: Text \"大\"", run.Do("show UI/PageGame/m_grid"));
-            Assert.DoesNotContain("Text \"你\"", run.Do("show UI/PageGame/m_grid"));
+            Assert.Contains("item(Clone)/word: Text \"大\"", run.Do("show UI/PageGame/m_Input/m_grid"));
+            Assert.DoesNotContain("Text \"你\"", run.Do("show UI/PageGame/m_Input/m_grid"));
             Assert.DoesNotContain("fill=0.00", run.Do("show UI/PageGame/m_bar/m_bar_pro"));
             PageGame page = run.Page<PageGame>(UIType.PageGame);
             Assert.True(page.m_my.anchoredPosition.y < 0);
@@ -167,11 +167,11 @@ public class PlayTests
         using (GameRun run = new GameRun())
         {
             run.StartRound();
-            Assert.DoesNotContain("pin:", run.Do("show UI/PageGame/m_grid"));
+            Assert.DoesNotContain("pin:", run.Do("show UI/PageGame/m_Input/m_grid"));
             Assert.Equal("", run.Do("click UI/PageGame/m_wanted"));
             Assert.Contains("[Ad] 激励视频：播放完毕，发放奖励", run.log.ToString());
             Assert.Equal(1f, Time.timeScale);
-            string grid = run.Do("show UI/PageGame/m_grid");
+            string grid = run.Do("show UI/PageGame/m_Input/m_grid");
             Assert.Contains("pin: Text \"ni\"", grid);
             Assert.Contains("pin: Text \"hao\"", grid);
         }
@@ -192,8 +192,11 @@ public class PlayTests
             Assert.All(MapMgr.Instance.players, p => Assert.Equal(0, p.boxCorl.GetBoxActorCount()));
             Assert.Contains("UI/PageTop/m_power_text: Text \"4/5\"", run.Do("show UI/PageTop"));
             Assert.Equal("", run.Do("click UI/PageReady/m_start"));
+            Assert.True(run.Until(() => run.IsOpen(UIType.PageGame), 10));
+            Assert.DoesNotContain("word:", run.Do("show UI/PageGame"));
             Assert.True(run.Until(() => GameMgr.Instance.IsGameStart(), 10));
             Assert.Equal("你好", run.CurrentWord());
+            Assert.Contains("word: Text \"你\"", run.Do("show UI/PageGame"));
         }
     }
 }

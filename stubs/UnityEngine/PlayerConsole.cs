@@ -130,6 +130,10 @@ namespace UnityEngine
                 {
                     shown += " Image fill=" + ((Image)c).fillAmount.ToString("0.00");
                 }
+                else if (c is ParticleSystem)
+                {
+                    shown += " ParticleSystem";
+                }
             }
             if (shown != "")
             {
