@@ -156,11 +156,11 @@ public class MetaTests
             run.StartRound();
             PageGame page = run.Page<PageGame>(UIType.PageGame);
             Assert.Equal("", run.Do("click UI/PageGame/m_Input/m_Input_filed/select"));
-            Assert.True(page.m_Input_filed.isFocused);
+            Assert.Contains("m_Input_filed: InputField \"\" focused", run.Do("show UI/PageGame/m_Input"));
             Assert.Equal("", run.Do("send UnityEvent ScreenChange 0.01"));
             Assert.Equal(30, page.m_Input.anchoredPosition.y, 3);
             run.Do("send UnityEvent ScreenChange 0.4");
-            Assert.Equal(748, page.m_Input.anchoredPosition.y, 3);
+            Assert.Contains("UI/PageGame/m_Input: at (0.00, 748.00)", run.Do("show UI/PageGame"));
             run.Do("send UnityEvent ScreenChange 0.1");
             Assert.Equal(748, page.m_Input.anchoredPosition.y, 3);
         }
@@ -201,7 +201,8 @@ public class MetaTests
             Assert.False(sound.musicAudio.isPlaying);
             sound.ResumeMusic();
             Assert.True(sound.musicAudio.isPlaying);
-            sound.StopMusic();
+            run.Do("click UI/PageReady/m_start");
+            Assert.Contains("Audio music: bgm (stop)", run.log.ToString());
             Assert.False(sound.musicAudio.isPlaying);
             sound.PlaySound("success");
             run.Step(0.1f);
@@ -215,7 +216,7 @@ public class MetaTests
             sound.PlayMusic("bgm");
             run.Step(0.1f);
             Assert.Equal(2, Count(run.log.ToString(), "Audio sound: success"));
-            Assert.Equal(1, Count(run.log.ToString(), "Audio music: bgm"));
+            Assert.Equal(1, Count(run.log.ToString(), "Audio music: bgm (loop)"));
             Assert.True(sound.soundAudio.mute && sound.musicAudio.mute);
         }
     }

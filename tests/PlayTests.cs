@@ -91,8 +91,8 @@ public class PlayTests
             Assert.Contains("item(Clone)/word: Text \"大\"", run.Do("show UI/PageGame/m_Input/m_grid"));
             Assert.DoesNotContain("Text \"你\"", run.Do("show UI/PageGame/m_Input/m_grid"));
             Assert.DoesNotContain("fill=0.00", run.Do("show UI/PageGame/m_bar/m_bar_pro"));
+            Assert.Contains("UI/PageGame/m_bar/m_my: at (0.00, -", run.Do("show UI/PageGame/m_bar"));
             PageGame page = run.Page<PageGame>(UIType.PageGame);
-            Assert.True(page.m_my.anchoredPosition.y < 0);
             Assert.True(run.Until(() => page.m_his.anchoredPosition.y < 0 && page.m_her.anchoredPosition.y < 0, 20));
         }
     }

@@ -1,7 +1,7 @@
 // Stand-in for Unity's audio, animation and render parts. Nothing is heard or drawn: AudioSource
-// keeps its state and prints what starts playing; Animator keeps its parameters and plays clips by
-// name for their length, firing the clips' AnimationEvents; TextMesh, SpriteRenderer, Sprite,
-// Texture2D, ParticleSystem and Camera keep state.
+// keeps its state and prints what starts, stops, pauses or resumes playing; Animator keeps its
+// parameters and plays clips by name for their length, firing the clips' AnimationEvents;
+// TextMesh, SpriteRenderer, Sprite, Texture2D, ParticleSystem and Camera keep state.
 using System;
 using System.Collections.Generic;
 using System.Reflection;
@@ -24,7 +24,12 @@ namespace UnityEngine
         public void Play()
         {
             isPlaying = true;
-            Debug.Log("Audio " + name + ": " + (clip == null ? "(none)" : clip.name) + (loop ? " (loop)" : "") + (mute ? " (muted)" : ""));
+            Say((loop ? " (loop)" : "") + (mute ? " (muted)" : ""));
+        }
+
+        private void Say(string state)
+        {
+            Debug.Log("Audio " + name + ": " + (clip == null ? "(none)" : clip.name) + state);
         }
 
         public void PlayOneShot(AudioClip oneShot)
@@ -35,16 +40,19 @@ namespace UnityEngine
         public void Stop()
         {
             isPlaying = false;
+            Say(" (stop)");
         }
 
         public void Pause()
         {
             isPlaying = false;
+            Say(" (pause)");
         }
 
         public void UnPause()
         {
             isPlaying = clip != null;
+            Say(" (unpause)");
         }
     }
 

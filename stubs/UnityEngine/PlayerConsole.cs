@@ -116,7 +116,7 @@ namespace UnityEngine
                 }
                 else if (c is InputField)
                 {
-                    shown += " InputField \"" + ((InputField)c).text + "\"";
+                    shown += " InputField \"" + ((InputField)c).text + "\"" + (((InputField)c).isFocused ? " focused" : "");
                 }
                 else if (c is Text)
                 {
@@ -134,6 +134,11 @@ namespace UnityEngine
                 {
                     shown += " ParticleSystem";
                 }
+            }
+            RectTransform rect = go.transform as RectTransform;
+            if (rect != null && (rect.anchoredPosition.x != 0 || rect.anchoredPosition.y != 0))
+            {
+                shown += " at " + rect.anchoredPosition;
             }
             if (shown != "")
             {
