@@ -96,8 +96,8 @@ public class Enemy : Player
 		//消除的字母个数
         int result = 1;
 
-        // A roll at or above allClearRate clears the whole word, despite the field's comment.
-        if (UnityEngine.Random.Range(0f, 1f) >= allClearRate)
+        // A roll below allClearRate clears the whole word.
+        if (UnityEngine.Random.Range(0f, 1f) < allClearRate)
         {
             result = boxContext.Count;
         }

@@ -8,8 +8,7 @@ public class GameMgr : MonoSingleton<GameMgr>
     public int succId;
 
     /// <summary>
-    /// isToStart blocks re-entry until the scene load finishes. On an unknown lvId the flag stays
-    /// set, so later calls return at once.
+    /// isToStart blocks re-entry until the scene load finishes; an unknown lvId clears it again.
     /// </summary>
     public void ToGame(int lvId, System.Action action)
     {
@@ -25,6 +24,7 @@ public class GameMgr : MonoSingleton<GameMgr>
         if (curFbData == null)
         {
             UnityEngine.Debug.LogError("副本问题:" + lvId);
+            isToStart = false;
             return;
         }
 

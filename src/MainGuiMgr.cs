@@ -67,14 +67,14 @@ public class MainGuiMgr : MonoBehaviour
         if (inOpenPageArray.ContainsKey(pageName))
         {
             var actionList = inOpenPageArray[pageName];
+            // The entry is removed before the callbacks run, so a callback may close or reopen
+            // the same page.
+            inOpenPageArray.Remove(pageName);
             for (int i = 0; i < actionList.Count; i++)
             {
                 var action = actionList[i];
-                // Callbacks run before the entry is removed, so a callback that reopens the same
-                // page is only queued onto this list and then dropped with it.
                 action();
             }
-            inOpenPageArray.Remove(pageName);
             ShowMask();
         }
     }

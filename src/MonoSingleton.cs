@@ -26,13 +26,13 @@ public class MonoSingleton<T> : MonoBehaviour where T : MonoSingleton<T>
     }
 
     /// <summary>
-    /// Destroying any copy destroys the registered instance component.
+    /// Destroying the registered instance clears it; a destroyed second copy leaves it in place.
     /// </summary>
     private void OnDestroy()
     {
-        if (instance != null)
+        if (instance == this)
         {
-            Destroy(instance);
+            instance = null;
         }
     }
 }

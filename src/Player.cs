@@ -415,12 +415,12 @@ public class Player : Actor
     public bool ClearBoxBy(string text)
     {
         // Returns true after the game ends so the input counts as used; it returns false while
-        // flying, before the start, or while frozen or stunned.
+        // attacking or flying, before the start, or while frozen or stunned.
         if (fsm.getState() == PlayeState.Over)
         {
             return true;
         }
-        if (IsFly())
+        if (IsFly() || fsm.getState() == PlayeState.Attack)
         {
             return false;
         }
@@ -822,6 +822,7 @@ public class Player : Actor
 
     #region 脸
     private SpriteRenderer sprite;
+    private Coroutine faceIe;
 
     protected void ShowFace(int type, float time) {
         if (sprite == null) {
@@ -839,7 +840,7 @@ public class Player : Actor
             // Only a 71x71 area from the bottom-left of the texture is used, with the pivot at the
             // corner.
             sprite.sprite = Sprite.Create(tex, new Rect(0, 0, 71, 71), Vector2.zero);
-            StartCoroutine(FaceTime(time, () => {
+            faceIe = StartCoroutine(FaceTime(time, () => {
                 HideFace();
             }));
         });
@@ -854,9 +855,10 @@ public class Player : Actor
         if (sprite != null) {
             sprite.gameObject.SetActive(false);
         }
-        // Stopping by name does not stop coroutines that were started by IEnumerator, so a timer
-        // that is still running can hide a later face early.
-        StopCoroutine("FaceTime");
+        // The running timer is stopped, so it cannot hide a later face early.
+        if (faceIe != null) {
+            StopCoroutine(faceIe);
+        }
     }
 
     protected void RadomFace() {

@@ -18,6 +18,7 @@ public class RecycleMgr : MonoSingleton<RecycleMgr>
             return;
         }
 
+        dontDsetoryGos.Add(gameObject);
         DontDestroyOnLoad(gameObject);
     }
 

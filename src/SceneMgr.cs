@@ -39,12 +39,11 @@ public class SceneMgr : Singleton<SceneMgr>
     }
 
     /// <summary>
-    /// Yielding a bool only waits one frame, not until loading is done, so action can run before
-    /// the scene is active.
+    /// Waits until loading is done, so action runs once the scene is active.
     /// </summary>
     IEnumerator LoadSceneIE(UnityEngine.AsyncOperation asyncOperation, Action action)
     {
-        yield return asyncOperation.isDone;
+        yield return asyncOperation;
         action?.Invoke();
     }
 }

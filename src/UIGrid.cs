@@ -32,8 +32,12 @@ public class UIGrid : MonoBehaviour
     /// <param name="count"></param>
     public void Remove(int count)
     {
-        for (int i = transform.childCount - 1; i >= 0; i--)
+        for (int i = transform.childCount - 1; i >= 0 && count > 0; i--)
         {
+            if (transform.GetChild(i).gameObject.activeSelf)
+            {
+                count--;
+            }
             transform.GetChild(i).gameObject.SetActive(false);
         }
     }

@@ -136,9 +136,8 @@ public class realNameATT : MonoBehaviour {
         string nameStr = editName.text;
         string idCardStr = editCode.text;
 
-		// The pattern passes if any single character is in this range, so mixed input with one
-		// such character still matches.
-		string ishanzhanghao=@"[\u4e00-\u9fbb]";
+		// Every character of the name must be in this range.
+		string ishanzhanghao=@"^[\u4e00-\u9fbb]+$";
 
         if (editName.text.Length<2||editName.text.Length>5||!System.Text.RegularExpressions.Regex.IsMatch(nameStr,ishanzhanghao))
         {
@@ -168,10 +167,9 @@ public class realNameATT : MonoBehaviour {
         }
         else
         {
-            // Characters 6–9 are the birth year; the age is the year difference only, ignoring
-            // month and day.
-            string nianStr = idCardStr.Substring(6, 4);
-            if (DateTime.Now.Year - int.Parse(nianStr) < PlatHelper.minyear)
+            // Characters 6–13 are the birth date; the age counts whole years up to today.
+            string nianStr = idCardStr.Substring(6, 8);
+            if (DateTime.ParseExact(nianStr, "yyyyMMdd", null) > DateTime.Today.AddYears(-PlatHelper.minyear))
             {
                   func =()=>{ 
                       ysdkscript.ins.showMessage("您未满"+PlatHelper.minyear+"岁标准，请核实身份信息");  

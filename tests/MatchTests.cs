@@ -98,6 +98,7 @@ public class MatchTests
 
     [Theory]
     [InlineData("countdown", "", false)]
+    [InlineData("attacking", "", false)]
     [InlineData("flying", "", false)]
     [InlineData("frozen", "冰冻中...", false)]
     [InlineData("stunned", "眩晕中...", false)]
@@ -114,6 +115,9 @@ public class MatchTests
                     run.Do("click UI/PageReady/m_start");
                     Assert.True(run.Until(() => run.IsOpen(UIType.PageGame), 10));
                     break;
+                case "attacking":
+                    Assert.True(me.ClearBoxBy(run.CurrentWord()));
+                    break;
                 case "flying":
                     me.ClearBoxBy(run.CurrentWord());
                     Assert.True(run.Until(() => me.IsFly(), 2));
@@ -129,7 +133,8 @@ public class MatchTests
                     GameMgr.Instance.GameFail(enemy.GetInstanceID());
                     break;
             }
-            int count = me.boxCorl.GetBoxActorCount();
+            // the word cleared before the attack lands is removed once
+            int count = me.boxCorl.GetBoxActorCount() - (situation == "attacking" ? 2 : 0);
             Assert.Equal(used, me.ClearBoxBy(run.CurrentWord()));
             string shown = run.Do("show UI/TipView");
             Assert.Equal(tip != "", shown.Contains("中..."));

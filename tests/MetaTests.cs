@@ -291,16 +291,17 @@ public class MetaTests
             grid.SetCount(3);
             Assert.Equal("0100012", drawn);
             Assert.Equal("111", shown());
-            grid.Remove(3);
-            Assert.Equal("000", shown());
+            grid.Remove(2);
+            Assert.Equal("100", shown());
 
             MapMgr map = MapMgr.Instance;
-            SceneMgr.Instance.PreLoadScene("GameScene", null);
+            bool loaded = false;
+            SceneMgr.Instance.PreLoadScene("GameScene", () => loaded = MapMgr.Instance != map);
             run.Step(0.5f);
-            Assert.True(MapMgr.Instance == map);
+            Assert.True(MapMgr.Instance == map && !loaded);
             SceneMgr.Instance.ActiveScene();
             run.Step(0.1f);
-            Assert.True(MapMgr.Instance != null && MapMgr.Instance != map);
+            Assert.True(MapMgr.Instance != null && loaded);
             Assert.Equal("GameScene", SceneMgr.Instance.GetCurScene().name);
         }
     }

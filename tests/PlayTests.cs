@@ -132,6 +132,22 @@ public class PlayTests
         }
     }
 
+    [Theory]
+    [InlineData(1f, 11)] // a roll below the level's rate clears the whole word
+    [InlineData(0f, 12)] // else only part of it, here one box
+    public void AnEnemyClearsTheWholeWordAtTheLevelsRate(float rate, int left)
+    {
+        using (GameRun run = new GameRun())
+        {
+            run.Boot();
+            Enemy enemy = (Enemy)Enemies()[0];
+            enemy.SetAiData(new FBData { AiWordsTime = "0.1|0.2&" + rate, AiBuffWordsTime = "999|999", AiBuffWordsRate = "0|0|0" });
+            run.StartRound();
+            Assert.True(run.Until(() => enemy.boxCorl.GetBoxActorCount() < 13, 5));
+            Assert.Equal(left, enemy.boxCorl.GetBoxActorCount());
+        }
+    }
+
     [Fact]
     public void WinningAdvancesTheLevelShowsTheRankAndContinueReplays()
     {

@@ -150,12 +150,9 @@ public class RuleTests
         {
             run.Boot();
             int first = 0, second = 0;
-            MainGuiMgr.Ins.OpenUI(UIType.PageSetting, () =>
-            {
-                first++;
-                MainGuiMgr.Ins.CloseUI(UIType.PageSetting);
-            });
+            MainGuiMgr.Ins.OpenUI(UIType.PageSetting, () => first++);
             MainGuiMgr.Ins.OpenUI(UIType.PageSetting, () => second++);
+            MainGuiMgr.Ins.CloseUI(UIType.PageSetting);
             run.Step(0.5f);
             Assert.Equal(1, first);
             Assert.Equal(1, second);
