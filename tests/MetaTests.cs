@@ -5,7 +5,8 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// One test for each of jobs 2 and 10 to 18 (shared/JOBS.md), played through the running game
+/// One test for each thing around the round (tables, settings, stamina, the gates, ads, sound, pages,
+/// loading and tools), played through the running game
 /// </summary>
 public class MetaTests
 {
@@ -15,7 +16,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job02_TablesComeFromTheRemoteServerWithPlatformAndVersion()
+    public void TablesComeFromTheRemoteServerWithPlatformAndVersion()
     {
         using (TableServer server = new TableServer(true))
         using (GameRun run = new GameRun(null, TableServer.Remote(server.port)))
@@ -29,7 +30,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job10_SettingsMuteIsKeptAcrossRunsAndOpensTheAgreements()
+    public void SettingsMuteIsKeptAcrossRunsAndOpensTheAgreements()
     {
         string data;
         using (GameRun run = new GameRun())
@@ -65,7 +66,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job11_StaminaRefillsForTimeClosedAndVideosGiveInfiniteStamina()
+    public void StaminaRefillsForTimeClosedAndVideosGiveInfiniteStamina()
     {
         string data;
         using (GameRun run = new GameRun())
@@ -97,7 +98,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job12_AgeButtonsOpenPageAgeAndItsCloseClosesIt()
+    public void AgeButtonsOpenPageAgeAndItsCloseClosesIt()
     {
         using (GameRun run = new GameRun())
         {
@@ -114,7 +115,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job13_ConsentThenIdFormThenTheGateStaysClosed()
+    public void ConsentThenIdFormThenTheGateStaysClosed()
     {
         string data;
         using (GameRun run = new GameRun())
@@ -149,7 +150,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job14_SelectingOpensTheKeyboardAndScreenChangeOnlyRaisesTheInput()
+    public void SelectingOpensTheKeyboardAndScreenChangeOnlyRaisesTheInput()
     {
         using (GameRun run = new GameRun())
         {
@@ -167,7 +168,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job15_AdTestHooksShowEachAd()
+    public void AdTestHooksShowEachAd()
     {
         using (GameRun run = new GameRun(null, null, "AdTest"))
         {
@@ -190,7 +191,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job16_SoundMusicLoopsSoundsPlayOnceFromTheCacheAndMuteSilences()
+    public void SoundMusicLoopsSoundsPlayOnceFromTheCacheAndMuteSilences()
     {
         using (GameRun run = new GameRun())
         {
@@ -222,7 +223,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job17_PageManagerOpensWithMaskAndCallbackOrdersDepthAndMovesPageTop()
+    public void PageManagerOpensWithMaskAndCallbackOrdersDepthAndMovesPageTop()
     {
         using (GameRun run = new GameRun())
         {
@@ -245,7 +246,7 @@ public class MetaTests
     }
 
     [Fact]
-    public void Job18_LoadingPoolingToolsGridScenesAndJumpEvent()
+    public void LoadingPoolingToolsGridScenesAndJumpEvent()
     {
         using (GameRun run = new GameRun())
         {

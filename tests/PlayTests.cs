@@ -3,7 +3,7 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// One test for each of jobs 1, 3 to 9 of JOBS.md, played through the player's commands
+// One test for each thing the player does in a round, played through the player's commands
 public class PlayTests
 {
     // Types the current word until it is cleared (typing again after a freeze) and the player has landed

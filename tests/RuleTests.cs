@@ -11,7 +11,7 @@ using UnityEngine;
 using Xunit;
 
 /// <summary>
-/// The rules jobs 2 and 10 to 18 rest on: stamina arithmetic, the ID check, the page manager's
+/// The rules around the round: stamina arithmetic, the ID check, the page manager's
 /// busy guard and trimming, LoadMgr's limit and the remote tables
 /// </summary>
 public class RuleTests
