@@ -79,8 +79,8 @@ public class ADManager
 
                 // Its callbacks are empty and it starts on ysdkscript.ins, so that object must
                 // exist.
-                timecounter nowtime = new timecounter(0.2f, 1, () => { }, () => { });
-                nowtime.callonce();
+                timecounter counter = new timecounter(0.2f, 1, () => { }, () => { });
+                counter.callonce();
             }
             else
             {

@@ -52,14 +52,14 @@ public class Actor : MonoBehaviour
     }
     
     /// <summary>
-    /// Speed 0 freezes the animator; PauseAnim sets 1 and so resumes playback.
+    /// Speed 0 freezes the animator; ResumeAnim sets it back to 1.
     /// </summary>
     protected void StopAnim()
     {
         anim.speed = 0f;
     }
 
-    protected void PauseAnim()
+    protected void ResumeAnim()
     {
         anim.speed = 1f;
     }

@@ -10,7 +10,7 @@ public class BoxActor : SceneObj
     public TextMesh text;
     private bool isEnable = true;
     private float targetY;
-    private JumpCorl JumpCorl = new JumpCorl();
+    private JumpCorl jumpCorl = new JumpCorl();
     private Color startColor;
     public Player ownerPlayer;
     public bool isUseSkill;
@@ -142,8 +142,8 @@ public class BoxActor : SceneObj
     public void ToFlay(Action action)
     {
         toDown = true;
-        this.JumpCorl.SetGrivaty(-100);
-        this.JumpCorl.SetJump(gameObject, targetY, (bool succ) =>
+        this.jumpCorl.SetGrivaty(-100);
+        this.jumpCorl.SetJump(gameObject, targetY, (bool succ) =>
         {
             toDown = false;
             action?.Invoke();
@@ -153,7 +153,7 @@ public class BoxActor : SceneObj
     public void ToDown(Action action = null)
     {
         toDown = true;
-        this.JumpCorl.SetJump(gameObject, targetY, (bool succ) =>
+        this.jumpCorl.SetJump(gameObject, targetY, (bool succ) =>
         {
             toDown = false;
             action?.Invoke();
@@ -164,7 +164,7 @@ public class BoxActor : SceneObj
     {
         if (toDown)
         {
-            this.JumpCorl.JumpUpdate();
+            this.jumpCorl.JumpUpdate();
             jumpCallBack?.Invoke(this.transform.position);
         }
 

@@ -94,26 +94,26 @@ public class Enemy : Player
             return;
         }
 		//消除的字母个数
-        int result = 1;
+        int clearCount = 1;
 
         // A roll below allClearRate clears the whole word.
         if (UnityEngine.Random.Range(0f, 1f) < allClearRate)
         {
-            result = boxContext.Count;
+            clearCount = boxContext.Count;
         }
         else
         {
             // The int overload excludes the max, so a partial clear gives 1..Count-1; with Count 1
             // it returns 1.
-            result = UnityEngine.Random.Range(1, boxContext.Count);
+            clearCount = UnityEngine.Random.Range(1, boxContext.Count);
         }
 
-        result = result < 0 ? 1 : result;
+        clearCount = clearCount < 0 ? 1 : clearCount;
 
         string nowWord = "";
         for (int i = 0; i < boxContext.Count; i++)
         {
-            if (i < result)
+            if (i < clearCount)
             {
                 nowWord += boxContext[i].config.word;
             }

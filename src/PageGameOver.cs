@@ -34,7 +34,7 @@ public class PageGameOver : PageBase {
     /// <summary>
     /// 隐藏所有动画节点
     /// </summary>
-    void HintSkeleton() {
+    void HideSkeleton() {
         skeletonGraphicFail.gameObject.SetActive(false);
         skeletonGraphicSucc.gameObject.SetActive(false);
         m_order.gameObject.SetActive(false);
@@ -54,7 +54,7 @@ public class PageGameOver : PageBase {
 
     public override void PageOpen(params object[] para) {
         base.PageOpen(para);
-        HintSkeleton();
+        HideSkeleton();
 
         // para[0] must be present; it is turned into text and parsed, so both a bool and the
         // string "True" or "False" work, while any other value makes bool.Parse throw.

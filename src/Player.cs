@@ -605,8 +605,8 @@ public class Player : Actor
                             int currentNum = 100 + i;
                             Player target = players[i];
                             Vector3 startPos = transform.position;
-                            GameObject gameObject = MonoSingleton<MapMgr>.Instance.gameObject;
-                            Tools.PlayEffectByName("ef_player_snowballtaril", startPos, Vector3.zero, gameObject, -1,(obj) =>
+                            GameObject mapgm = MonoSingleton<MapMgr>.Instance.gameObject;
+                            Tools.PlayEffectByName("ef_player_snowballtaril", startPos, Vector3.zero, mapgm, -1,(obj) =>
                             {
                                 AddSkillGo(currentNum, obj);
                                 Tween tween = obj.go.transform.DOJump(target.transform.position, 3, 1, 0.5f);
@@ -640,8 +640,8 @@ public class Player : Actor
                             int currentNum = 200 + i;
                             Player target = players[i];
                             Vector3 startPos = transform.position;
-                            GameObject gameObject = MonoSingleton<MapMgr>.Instance.gameObject;
-                            Tools.PlayEffectByName("ef_box_blackbox", startPos, Vector3.zero, gameObject, -1, (obj)=>{
+                            GameObject mapgm = MonoSingleton<MapMgr>.Instance.gameObject;
+                            Tools.PlayEffectByName("ef_box_blackbox", startPos, Vector3.zero, mapgm, -1, (obj)=>{
                                 AddSkillGo(currentNum, obj);
                                 Tween tween = obj.go.transform.DOJump(target.transform.position, 3, 1, 0.5f);
                                 tween.onComplete += () =>
@@ -740,7 +740,7 @@ public class Player : Actor
     /// </summary>
     protected virtual void BeingIceEnd()
     {
-        PauseAnim();
+        ResumeAnim();
         fsm.changeState(PlayeState.Idle);
     }
 
@@ -786,7 +786,7 @@ public class Player : Actor
             giddinessIe = null;
         }
         // The stun time is also stored in milliseconds.
-        float iceTime = float.Parse(DataSingleton<ConstantDataMgr, ConstantData, string>.Instance.GetDataById("dizziness").value) / 1000.0f;
+        float giddinessTime = float.Parse(DataSingleton<ConstantDataMgr, ConstantData, string>.Instance.GetDataById("dizziness").value) / 1000.0f;
         fsm.changeState(PlayeState.Giddiness);
         RecycleSkillGo(2);
         Tools.PlayEffectByName("ef_player_stun", Vector3.zero, Vector3.zero, gameObject, -1, (obj) =>
@@ -794,7 +794,7 @@ public class Player : Actor
             AddSkillGo(2, obj);
         }, true);
         humAnimtor.Play("GetBlack");
-        giddinessIe = StartCoroutine(Tools.DelayDeal(iceTime, () =>
+        giddinessIe = StartCoroutine(Tools.DelayDeal(giddinessTime, () =>
         {
             RecycleSkillGo(2);
             humAnimtor.Play("GetWhite");

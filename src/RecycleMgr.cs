@@ -11,15 +11,15 @@ public class RecycleMgr : MonoSingleton<RecycleMgr>
 
     public Dictionary<string, List<GameObject>> rGoList = new Dictionary<string, List<GameObject>>();
 
-    public void AddDontDestoryGo(GameObject gameObject)
+    public void AddDontDestoryGo(GameObject go)
     {
-        if (dontDsetoryGos.Contains(gameObject))
+        if (dontDsetoryGos.Contains(go))
         {
             return;
         }
 
-        dontDsetoryGos.Add(gameObject);
-        DontDestroyOnLoad(gameObject);
+        dontDsetoryGos.Add(go);
+        DontDestroyOnLoad(go);
     }
 
     /// <summary>
@@ -43,13 +43,13 @@ public class RecycleMgr : MonoSingleton<RecycleMgr>
     /// </summary>
     public GameObject GetGo(string path)
     {
-        GameObject gameObject = null;
+        GameObject go = null;
         if (rGoList.ContainsKey(path) && rGoList[path].Count > 0)
         {
-            gameObject = rGoList[path][0];
+            go = rGoList[path][0];
             rGoList[path].RemoveAt(0);
         }
 
-        return gameObject;
+        return go;
     }
 }

@@ -27,13 +27,13 @@ public class ysdkscript : MonoBehaviour
 		AndroidJavaClass jc = new AndroidJavaClass("com.cyvonia.fkdzw.UnityPlayerActivity"); 
 		AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("activity"); 
 
-		AndroidJavaRunnable method_1 = delegate ()
+		AndroidJavaRunnable runnable = delegate ()
 		{
 			 currentActivity.Call("YSDKApiinit");
 		};
 
 		// The Java method is invoked inside runOnUiThread so it never runs on Unity's thread.
-		currentActivity.Call("runOnUiThread", method_1);
+		currentActivity.Call("runOnUiThread", runnable);
 
 	}
 	
@@ -48,12 +48,12 @@ public class ysdkscript : MonoBehaviour
 		AndroidJavaClass jc = new AndroidJavaClass("com.cyvonia.fkdzw.UnityPlayerActivity"); 
 		AndroidJavaObject currentActivity = jc.GetStatic<AndroidJavaObject>("activity"); 
 
-		AndroidJavaRunnable method_1 = delegate ()
+		AndroidJavaRunnable runnable = delegate ()
 		{
 			 currentActivity.Call("showToast",tex);
 		};
 
-		currentActivity.Call("runOnUiThread", method_1);
+		currentActivity.Call("runOnUiThread", runnable);
 
 		}
 
