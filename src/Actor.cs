@@ -107,7 +107,7 @@ public class Actor : MonoBehaviour
             return;
         }
         isEnable = true;
-        AddListenner();
+        AddListener();
         EnPeople();
     }
 
@@ -116,12 +116,12 @@ public class Actor : MonoBehaviour
         
     }
 
-    public virtual void AddListenner()
+    public virtual void AddListener()
     {
         
     }
     
-    public virtual void RemoveListenner()
+    public virtual void RemoveListener()
     {
         
     }
@@ -134,7 +134,7 @@ public class Actor : MonoBehaviour
         }
         isEnable = false;
 
-        RemoveListenner();
+        RemoveListener();
         DisPeople();
     }
 

@@ -139,10 +139,10 @@ public class BoxActor : SceneObj
         }
     }
 
-    public void ToFlay(Action action)
+    public void ToFly(Action action)
     {
         toDown = true;
-        this.jumpCorl.SetGrivaty(-100);
+        this.jumpCorl.SetGravity(-100);
         this.jumpCorl.SetJump(gameObject, targetY, (bool succ) =>
         {
             toDown = false;
@@ -217,7 +217,7 @@ public class BoxActor : SceneObj
         targetColor = Color.red;
         colorIndex = 1;
         curShakeTimes = 0;
-        if (ownerPlayer.isMianPlayer)
+        if (ownerPlayer.isMainPlayer)
         {
             MonoSingleton<SoundMgr>.Instance.PlaySound("error");
         }

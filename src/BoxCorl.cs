@@ -137,7 +137,7 @@ public class BoxCorl : SceneObj
         int count = boxActors.Count;
         for (int i = 0; i < boxActors.Count; i++)
         {
-            boxActors[i].ToFlay(() =>
+            boxActors[i].ToFly(() =>
             {
                 count--;
                 if (count == 0)
@@ -196,7 +196,7 @@ public class BoxCorl : SceneObj
         {
             list[i].SetBoxEnable(true, true);
         }
-        if (player.isMianPlayer && MonoSingleton<MapMgr>.Instance.pageGame != null)
+        if (player.isMainPlayer && MonoSingleton<MapMgr>.Instance.pageGame != null)
         {
             MonoSingleton<MapMgr>.Instance.pageGame.ShowText(list);
         }

@@ -3,17 +3,17 @@
 /// </summary>
 public class DelegateMgr
 {
-    public delegate void NonePrarm();
+    public delegate void NoneParam();
 
-    public delegate void OnePrarm<T>(T t);
+    public delegate void OneParam<T>(T t);
 
     public delegate void GameStateChange(GameState gameState);
 
-    public static NonePrarm flyEnd;
+    public static NoneParam flyEnd;
     public static GameStateChange gameStateChange;
-    public static NonePrarm refershGold;
-    public static NonePrarm soundChange;
-    public static NonePrarm strengthchange;
-    public static OnePrarm<float> screenChange;
-    public static NonePrarm refershlefttime;
+    public static NoneParam refreshGold;
+    public static NoneParam soundChange;
+    public static NoneParam strengthchange;
+    public static OneParam<float> screenChange;
+    public static NoneParam refreshlefttime;
 }

@@ -37,7 +37,7 @@ public class Enemy : Player
         this.buffWordsRateList = fBData.GetAiBuffWordsRateList();
     }
 	//清楚下一个字
-    public void BeignClear()
+    public void BeginClear()
     {
         ToNextWord();
     }
@@ -137,7 +137,7 @@ public class Enemy : Player
         base.GameStateChange(gameState);
         if (gameState == GameState.Start)
         {
-            BeignClear();
+            BeginClear();
         }
     }
 

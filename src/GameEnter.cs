@@ -13,10 +13,10 @@ public class GameEnter : MonoSingleton<GameEnter>
     // 放在 Start：其他单例的 Awake 都已执行
     void Start()
     {
-        MonoSingleton<RecycleMgr>.Instance.AddDontDestoryGo(gameObject);
+        MonoSingleton<RecycleMgr>.Instance.AddDontDestroyGo(gameObject);
         for (int i = 0; i < dontDestroyGos.Count; i++)
         {
-            MonoSingleton<RecycleMgr>.Instance.AddDontDestoryGo(dontDestroyGos[i]);
+            MonoSingleton<RecycleMgr>.Instance.AddDontDestroyGo(dontDestroyGos[i]);
         }
         mainGuiMgr.Init();
         ConfigMgr.Instance.Init();

@@ -66,7 +66,7 @@ public class GameMgr : MonoSingleton<GameMgr>
         var players = MapMgr.instance.players;
         for (var i = 0; i < players.Count; i++)
         {
-            if (players[i].isMianPlayer)
+            if (players[i].isMainPlayer)
             {
                 players[i].ToUpStand(() =>
                 {

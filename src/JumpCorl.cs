@@ -57,9 +57,9 @@ public class JumpCorl
 
 
 
-    public void SetGrivaty(float grivaty)
+    public void SetGravity(float gravity)
     {
-        a = grivaty;
+        a = gravity;
 
     }
 

@@ -139,7 +139,7 @@ public class MainGuiMgr : MonoBehaviour
             var pgBase = GetEndActivePage();
             if (pgBase)
             {
-                pgBase.HightPageOpen(uIType);
+                pgBase.HighPageOpen(uIType);
             }
             ChangeActivePage(true, pageBase);//添加到显示集合
             OffectPageDepth();//调整优先级
@@ -253,7 +253,7 @@ public class MainGuiMgr : MonoBehaviour
 
                 if (endPage)
                 {
-                    endPage.HightPageClose(uIType);
+                    endPage.HighPageClose(uIType);
                     ShowPopUp(endPage, null);
                 }
                 pageBase.PageClose();//关闭界面

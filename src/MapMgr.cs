@@ -132,7 +132,7 @@ public class MapMgr : MonoSingleton<MapMgr>
             // The player is added to players before Init, so anything walking the list during
             // setup already sees it.
             players.Add(player);
-            player.isMianPlayer = isMain;
+            player.isMainPlayer = isMain;
             player.SetPlayerIndex(playerIndex);
             player.Init();
             player.SetStartPos(pos);

@@ -65,11 +65,11 @@ public class PageBase : MonoBehaviour
     }
 
     private bool isAddListener;
-    protected virtual void AddListenner()
+    protected virtual void AddListener()
     {
 
     }
-    protected virtual void RemoveListenner()
+    protected virtual void RemoveListener()
     {
 
     }
@@ -80,12 +80,12 @@ public class PageBase : MonoBehaviour
     {
         gameObject.SetActive(true);
         isOpen = true;
-        // The flag keeps AddListenner from running again on repeated opens until a close or
+        // The flag keeps AddListener from running again on repeated opens until a close or
         // destroy removes the listeners.
         if (!isAddListener)
         {
             isAddListener = true;
-            AddListenner();
+            AddListener();
         }
         openTimes++;
     }
@@ -102,7 +102,7 @@ public class PageBase : MonoBehaviour
     /// <summary>
     /// 高优先级界面关闭时的事件
     /// </summary>
-    public virtual void HightPageClose(UIType pageName)
+    public virtual void HighPageClose(UIType pageName)
     {
 
     }
@@ -110,7 +110,7 @@ public class PageBase : MonoBehaviour
     /// <summary>
     /// 高优先级界面打开时的事件
     /// </summary>
-    public virtual void HightPageOpen(UIType pageName)
+    public virtual void HighPageOpen(UIType pageName)
     {
 
     }
@@ -123,7 +123,7 @@ public class PageBase : MonoBehaviour
         gameObject.SetActive(false);
         if (isAddListener)
         {
-            RemoveListenner();
+            RemoveListener();
             isAddListener = false;
         }
     }
@@ -132,7 +132,7 @@ public class PageBase : MonoBehaviour
     {
         if (isAddListener)
         {
-            RemoveListenner();
+            RemoveListener();
             isAddListener = false;
         }
         Destroy(gameObject);

@@ -6,7 +6,7 @@ public class PageGame : PageBase
 {
     float barDis;
     List<BoxActor> curBoxActors = new List<BoxActor>();
-    bool showKeyboradInput;
+    bool showKeyboardInput;
 
     public InputField m_Input_filed;
     public Button m_ok;
@@ -34,13 +34,13 @@ public class PageGame : PageBase
         m_toHome.onClick.AddListener(ToHome);
         m_wanted.onClick.AddListener(ClickWanted);
         
-        m_grid.refershItemFun = RefershWord;
-        showKeyboradInput = true;
+        m_grid.refreshItemFun = RefreshWord;
+        showKeyboardInput = true;
         // With the flag true, the mobile input box stays visible above the keyboard.
-        m_Input_filed.shouldHideMobileInput = !showKeyboradInput;
+        m_Input_filed.shouldHideMobileInput = !showKeyboardInput;
     }
 
-    private void RefershWord(GameObject go, int index)
+    private void RefreshWord(GameObject go, int index)
     {
         var p = go.GetComponent<PinItem>();
         // index points into curBoxActors, which ShowText fills before it sets the grid count.
@@ -113,7 +113,7 @@ public class PageGame : PageBase
     private void ClickEnd(string str)
     {
         // Submitting from the keyboard counts as pressing OK.
-        if (showKeyboradInput)
+        if (showKeyboardInput)
         {
             ClickOk();
         }
@@ -163,15 +163,15 @@ public class PageGame : PageBase
         m_Input_filed.text = "";
     }
 
-    protected override void AddListenner()
+    protected override void AddListener()
     {
-        base.AddListenner();
+        base.AddListener();
         DelegateMgr.screenChange += ScreenChange;
     }
 
-    protected override void RemoveListenner()
+    protected override void RemoveListener()
     {
-        base.RemoveListenner();
+        base.RemoveListener();
         DelegateMgr.screenChange -= ScreenChange;
     }
 
@@ -191,7 +191,7 @@ public class PageGame : PageBase
             return;
         }
         isShowPin = show;
-        m_grid.Refersh();
+        m_grid.Refresh();
     }
 
     //设置图标位置

@@ -107,14 +107,14 @@ public class PageGameOver : PageBase {
         int index = 0;
         for (int i=0; i < playerList.Count; i++)
         {
-            if (playerList[i].isMianPlayer)
+            if (playerList[i].isMainPlayer)
             {
                 index = i;
                 break;
             }
         }
         // The rank is one-based, so a main player at index 2 gives 3. If no player has
-        // isMianPlayer set, index stays 0 and the rank is 1.
+        // isMainPlayer set, index stays 0 and the rank is 1.
         return index + 1;
     }
 

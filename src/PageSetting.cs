@@ -1,7 +1,7 @@
 /*
  * Settings popup for sound and music. Each pair of buttons calls SoundMgr's mute setters, and
- * RefershSwitch shows one button of each pair from the mute flags saved in the player data.
- * RefershSwitch runs on open and again whenever DelegateMgr.soundChange fires; that handler is
+ * RefreshSwitch shows one button of each pair from the mute flags saved in the player data.
+ * RefreshSwitch runs on open and again whenever DelegateMgr.soundChange fires; that handler is
  * added and removed through the base page's listener hooks. The panel background scales up from
  * nothing each time the page opens.
  */
@@ -36,7 +36,7 @@ public class PageSetting : PageBase
         m_close.onClick.AddListener(ClickClose);
         musicOpen.onClick.AddListener(() => {
             // Only the setter is called here; the visible button changes when soundChange triggers
-            // RefershSwitch.
+            // RefreshSwitch.
             MonoSingleton<SoundMgr>.Instance.SetMusicMute(true);
         });
 
@@ -57,7 +57,7 @@ public class PageSetting : PageBase
         MainGuiMgr.Ins.CloseUI(UIType.PageSetting);
     }
 
-    void RefershSwitch() {
+    void RefreshSwitch() {
         //music
         bool musicmute = DataSingleton<PlayerDataMgr, PlayerData, int>.Instance.playerData.musicMute;
         // Exactly one button of each pair is active: when musicMute is false, musicOpen shows and
@@ -80,7 +80,7 @@ public class PageSetting : PageBase
         base.PageOpen(para);
 
 
-        RefershSwitch();
+        RefreshSwitch();
 
 
         // Reset to zero before the tween so the pop-in replays from nothing on every open, even if
@@ -91,17 +91,17 @@ public class PageSetting : PageBase
 
 
 
-    protected override void AddListenner()
+    protected override void AddListener()
     {
-        base.AddListenner();
-        DelegateMgr.soundChange += RefershSwitch;
+        base.AddListener();
+        DelegateMgr.soundChange += RefreshSwitch;
     }
 
 
-    protected override void RemoveListenner()
+    protected override void RemoveListener()
     {
-        base.RemoveListenner();
-        DelegateMgr.soundChange -= RefershSwitch;
+        base.RemoveListener();
+        DelegateMgr.soundChange -= RefreshSwitch;
     }
 
     public void SecretData() {

@@ -81,16 +81,16 @@ public class PageStrength : PageBase
     }
 
 
-    protected override void AddListenner()
+    protected override void AddListener()
     {
-        base.AddListenner();
+        base.AddListener();
      
     }
 
 
-    protected override void RemoveListenner()
+    protected override void RemoveListener()
     {
-        base.RemoveListenner();
+        base.RemoveListener();
      
     }
 

@@ -1,8 +1,8 @@
 /*
  * Top bar showing stamina. strengthchange draws the current count over the maximum, or 999/999
  * when stamina is infinite, and swaps to the recovery timer when the count is zero. It runs on
- * open and on every DelegateMgr.strengthchange event. refershlefttime copies timeaxismanager's
- * next recovery time into the timer text on each refershlefttime event, and the plus button opens
+ * open and on every DelegateMgr.strengthchange event. refreshlefttime copies timeaxismanager's
+ * next recovery time into the timer text on each refreshlefttime event, and the plus button opens
  * the stamina page.
  */
 using UnityEngine;
@@ -21,16 +21,16 @@ public class PageTop : PageBase
         m_power_add.onClick.AddListener(AddPower);
     }
 
-    protected override void AddListenner() {
-        base.AddListenner();
+    protected override void AddListener() {
+        base.AddListener();
         DelegateMgr.strengthchange += strengthchange;
-        DelegateMgr.refershlefttime += refershlefttime;
+        DelegateMgr.refreshlefttime += refreshlefttime;
     }
 
-    protected override void RemoveListenner() {
-        base.RemoveListenner();
+    protected override void RemoveListener() {
+        base.RemoveListener();
         DelegateMgr.strengthchange -= strengthchange;
-        DelegateMgr.refershlefttime -= refershlefttime;
+        DelegateMgr.refreshlefttime -= refreshlefttime;
     }
 
     void AddPower() {
@@ -65,12 +65,12 @@ public class PageTop : PageBase
         }
     }
 
-    private void refershlefttime()
+    private void refreshlefttime()
     {
         m_powerlefttime_text.text = timeaxismanager.ins.nextrecovetime;
     }
 
-    void RefershPower() {
+    void RefreshPower() {
     }
 
 

@@ -13,7 +13,7 @@ public class Player : Actor
     /// Only the main player drives the camera, shows tips and effects, and reports a cleared stack
     /// as a win instead of a loss.
     /// </summary>
-    public bool isMianPlayer = false;       //是否是主角
+    public bool isMainPlayer = false;       //是否是主角
 
     public int playerIndex = -1;            //玩家序号
     public BoxCorl boxCorl;
@@ -30,7 +30,7 @@ public class Player : Actor
     /// Idle clips picked at random while waiting for the round to start; fail clips sit at indices
     /// 3 to 5.
     /// </summary>
-    private List<string> readAnim = new List<string>() {
+    private List<string> readyAnim = new List<string>() {
         "idle",
         "idle1",
         "win",
@@ -63,7 +63,7 @@ public class Player : Actor
         PlayerFailAnim(true);
         // The pause between idle clips is random in the range 3 to 8 seconds; the handle is kept
         // so ToUpStand can stop the loop.
-        readyAnimCor = StartCoroutine(Tools.DelayDeal(UnityEngine.Random.Range(readyAnimTimeMin, readAnimTimeMax), () =>
+        readyAnimCor = StartCoroutine(Tools.DelayDeal(UnityEngine.Random.Range(readyAnimTimeMin, readyAnimTimeMax), () =>
         {
             DoReadyAnim();
         }));
@@ -74,7 +74,7 @@ public class Player : Actor
     }
 
 
-    private Animator humAnimtor;
+    private Animator humAnimator;
     private float maxHeight;
     private bool isFirstIdle = true;
     /// <summary>
@@ -83,7 +83,7 @@ public class Player : Actor
     public override void Init()
     {
         base.Init();
-        humAnimtor = transform.Find("Model/hm").GetComponent<Animator>();
+        humAnimator = transform.Find("Model/hm").GetComponent<Animator>();
         // Full stack height equals box count times one box's scaled length, e.g. 20 boxes, length
         // 1, scale 0.5 gives 10. SetPlayerIconDis divides by it, so an empty box list gives a zero
         // divisor.
@@ -91,18 +91,18 @@ public class Player : Actor
         maxHeight = currentCount * BoxData.boxLen * BoxData.boxScale;
         curCameraOffect = MonoSingleton<MapMgr>.Instance.cameraOffect;
         // Callbacks are hooked before the first state change so that Idle already plays its clip.
-        fsm.setChangeStateEndFun(ChangStateEnd);
+        fsm.setChangeStateEndFun(ChangeStateEnd);
         fsm.setExeStateFun(DoAction);
         fsm.changeState(PlayeState.Idle);
         // Camera moves are tied to the main player only, so the other players never move the
         // shared camera.
-        if (isMianPlayer) {
-            cameraFsm.setChangeStateEndFun(CameChange);
+        if (isMainPlayer) {
+            cameraFsm.setChangeStateEndFun(CameraChange);
             cameraFsm.changeState(CameraState.Ready);
         }
     }
 
-    private void CameChange(CameraState cameraState)
+    private void CameraChange(CameraState cameraState)
     {
         if (cameraState == CameraState.Ready)
         {
@@ -123,7 +123,7 @@ public class Player : Actor
     /// 状态改变
     /// </summary>
     /// <param name="playeState"></param>
-    protected virtual void ChangStateEnd(PlayeState playeState)
+    protected virtual void ChangeStateEnd(PlayeState playeState)
     {
         switch (playeState)
         {
@@ -167,7 +167,7 @@ public class Player : Actor
                         // The fail clips are switched off before the win clip plays.
                         PlayerFailAnim(false);
                         PlayerAnimByName(AnimName.win, 0.2f);
-                        if (isMianPlayer)
+                        if (isMainPlayer)
                         {
                             cameraFsm.changeState(CameraState.Ready);
                         }
@@ -207,7 +207,7 @@ public class Player : Actor
 
     private Coroutine readyAnimCor;
     private float readyAnimTimeMin = 3;
-    private float readAnimTimeMax = 8;
+    private float readyAnimTimeMax = 8;
     private JumpCorl jumpCorl = new JumpCorl();
     /// <summary>
     /// Calls itself again after each random delay, so it runs until ToUpStand stops the stored
@@ -215,9 +215,9 @@ public class Player : Actor
     /// </summary>
     private void DoReadyAnim()
     {
-        int currentIndex = UnityEngine.Random.Range(0, readAnim.Count);
-        PlayerAnimByName(readAnim[currentIndex], 0.2f);
-        readyAnimCor = StartCoroutine(Tools.DelayDeal(UnityEngine.Random.Range(readyAnimTimeMin, readAnimTimeMax), () =>
+        int currentIndex = UnityEngine.Random.Range(0, readyAnim.Count);
+        PlayerAnimByName(readyAnim[currentIndex], 0.2f);
+        readyAnimCor = StartCoroutine(Tools.DelayDeal(UnityEngine.Random.Range(readyAnimTimeMin, readyAnimTimeMax), () =>
         {
             DoReadyAnim();
         }));
@@ -275,9 +275,9 @@ public class Player : Actor
     /// <summary>
     /// 监听
     /// </summary>
-    public override void AddListenner()
+    public override void AddListener()
     {
-        base.AddListenner();
+        base.AddListener();
         DelegateMgr.gameStateChange += GameStateChange;
     }
 
@@ -315,7 +315,7 @@ public class Player : Actor
                 transform.position = beginPos;
             });
         });
-        if (isMianPlayer)
+        if (isMainPlayer)
         {
             cameraFsm.changeState(CameraState.Game);
         }
@@ -340,7 +340,7 @@ public class Player : Actor
                     // The machine is stopped after Over, so later state changes cannot replace the
                     // end clip.
                     fsm.StopFsm();
-                    if (isMianPlayer)
+                    if (isMainPlayer)
                     {
                         UnityEngine.Vector3 pos = transform.position;
                         Tools.PlayEffectByName("ef_confetti", pos, Vector3.zero, MonoSingleton<MapMgr>.Instance.gameObject, -1);
@@ -359,9 +359,9 @@ public class Player : Actor
     /// <summary>
     /// 取消监听
     /// </summary>
-    public override void RemoveListenner()
+    public override void RemoveListener()
     {
-        base.RemoveListenner();
+        base.RemoveListener();
         DelegateMgr.gameStateChange -= GameStateChange;
     }
 
@@ -371,7 +371,7 @@ public class Player : Actor
         if (MonoSingleton<GameMgr>.Instance.IsGameOver()) {
             return;
         }
-        if (isMianPlayer)
+        if (isMainPlayer)
         {
             Vector3 pos = curCameraOffect + transform.position;
             MonoSingleton<MapMgr>.Instance.gameCamera.SetCameraPos(pos,1);
@@ -431,7 +431,7 @@ public class Player : Actor
         string msg = CanAction();
         if (!string.IsNullOrEmpty(msg))
         {
-            if (isMianPlayer)
+            if (isMainPlayer)
             {
                 MainGuiMgr.Ins.tipView.ShowTips(msg, 3, 200);
             }
@@ -480,7 +480,7 @@ public class Player : Actor
             {
                 boxCorl.RemoveBox(removeBox);
                 fsm.changeState(PlayeState.Fly);
-                ToDwon((succ) =>
+                ToDown((succ) =>
                 {
                     for (int i = 0; i < skill.Count; i++) {
                         UseBoxSkill(skill[i].funType, skill[i]);
@@ -552,7 +552,7 @@ public class Player : Actor
         // When the stack is empty the round ends: the main player wins and any other player loses.
         if (!boxCorl.HasBox())
         {
-            if (isMianPlayer)
+            if (isMainPlayer)
             {
                 MonoSingleton<GameMgr>.Instance.GameSucc(GetInstanceID());
             }
@@ -565,20 +565,20 @@ public class Player : Actor
 
     #region 各种移动方式
 
-    public void ToDwon(Action<bool> action = null) {
-        jumpCorl.SetGrivaty(-10);
+    public void ToDown(Action<bool> action = null) {
+        jumpCorl.SetGravity(-10);
         // All three drops aim at the current stack top and differ only in gravity: -10, -100 times
         // scale, and -50.
         jumpCorl.SetJump(gameObject, boxCorl.GetBoxActorCount() * BoxData.boxLen * BoxData.boxScale, action);
     }
 
     public void ToFly(Action<bool> action = null) {
-        jumpCorl.SetGrivaty(-100 * BoxData.boxScale);
+        jumpCorl.SetGravity(-100 * BoxData.boxScale);
         jumpCorl.SetJump(gameObject, boxCorl.GetBoxActorCount() * BoxData.boxLen * BoxData.boxScale, action);
     }
 
     public void ToUp(Action<bool> action = null) {
-        jumpCorl.SetGrivaty(-50);
+        jumpCorl.SetGravity(-50);
         jumpCorl.SetJump(gameObject, boxCorl.GetBoxActorCount() * BoxData.boxLen * BoxData.boxScale, action);
     }
 
@@ -716,23 +716,23 @@ public class Player : Actor
         }));
     }
 
-    private Dictionary<int, LoadBoj> loadObjs = new Dictionary<int, LoadBoj>();
+    private Dictionary<int, LoadObj> loadObjs = new Dictionary<int, LoadObj>();
 
     private void RecycleSkillGo(int type) {
         if (loadObjs.ContainsKey(type)) {
-            LoadBoj loadBoj = loadObjs[type];
-            MonoSingleton<RecycleMgr>.Instance.Recycle(loadBoj.path, loadBoj.go);
+            LoadObj loadObj = loadObjs[type];
+            MonoSingleton<RecycleMgr>.Instance.Recycle(loadObj.path, loadObj.go);
             loadObjs.Remove(type);
         }
     }
 
-    private void AddSkillGo(int type, LoadBoj loadBoj) {
+    private void AddSkillGo(int type, LoadObj loadObj) {
         // Putting a new effect in a slot that is already used sends the old one back to the pool
         // first, so each key holds one object.
         if (loadObjs.ContainsKey(type)) {
             RecycleSkillGo(type);
         }
-        loadObjs.Add(type, loadBoj);
+        loadObjs.Add(type, loadObj);
     }
 
     /// <summary>
@@ -761,7 +761,7 @@ public class Player : Actor
             ToUp((succ) =>
             {
                 BackIdle(null);
-                RadomFace();
+                RandomFace();
             });
         };
         // Both branches do the same thing: the box is added at once whatever the state.
@@ -793,11 +793,11 @@ public class Player : Actor
         {
             AddSkillGo(2, obj);
         }, true);
-        humAnimtor.Play("GetBlack");
+        humAnimator.Play("GetBlack");
         giddinessIe = StartCoroutine(Tools.DelayDeal(giddinessTime, () =>
         {
             RecycleSkillGo(2);
-            humAnimtor.Play("GetWhite");
+            humAnimator.Play("GetWhite");
             fsm.changeState(PlayeState.Idle);
             BeingGiddinessEnd();
         }));
@@ -861,7 +861,7 @@ public class Player : Actor
         }
     }
 
-    protected void RadomFace() {
+    protected void RandomFace() {
         // Range with int bounds excludes the top value, so the face types are 1 to 3.
         int faceType = UnityEngine.Random.Range(1,4);
         ShowFace(faceType, 2.0f);

@@ -7,18 +7,18 @@ using UnityEngine;
 /// </summary>
 public class RecycleMgr : MonoSingleton<RecycleMgr>
 {
-    public List<GameObject> dontDsetoryGos = new List<GameObject>();
+    public List<GameObject> dontDestroyGos = new List<GameObject>();
 
     public Dictionary<string, List<GameObject>> rGoList = new Dictionary<string, List<GameObject>>();
 
-    public void AddDontDestoryGo(GameObject go)
+    public void AddDontDestroyGo(GameObject go)
     {
-        if (dontDsetoryGos.Contains(go))
+        if (dontDestroyGos.Contains(go))
         {
             return;
         }
 
-        dontDsetoryGos.Add(go);
+        dontDestroyGos.Add(go);
         DontDestroyOnLoad(go);
     }
 

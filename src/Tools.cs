@@ -91,7 +91,7 @@ public class Tools
     /// Reuses a pooled effect when one exists, otherwise loads and instantiates it; positioning,
     /// playback, recycling and the callback run in either case.
     /// </summary>
-    public static void PlayEffectByName(string eName, Vector3 pos, Vector3 angle, GameObject par, float recycleTime = -1, Action<LoadBoj> callBack = null, bool isLocal = false)
+    public static void PlayEffectByName(string eName, Vector3 pos, Vector3 angle, GameObject par, float recycleTime = -1, Action<LoadObj> callBack = null, bool isLocal = false)
     {
 
         string path = string.Format(PathConfig.EfPath, eName);
@@ -124,8 +124,8 @@ public class Tools
             }
             if (callBack!=null)
             {
-                LoadBoj loadBoj = new LoadBoj(path, effect);
-                callBack(loadBoj);
+                LoadObj loadObj = new LoadObj(path, effect);
+                callBack(loadObj);
             }
         };
         if (effect != null)
@@ -221,11 +221,11 @@ public class Tools
     
 }
 
-public class LoadBoj
+public class LoadObj
 {
     public string path;
     public GameObject go;
-    public LoadBoj(string path, GameObject go)
+    public LoadObj(string path, GameObject go)
     {
         this.path = path;
         this.go = go;

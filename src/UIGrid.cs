@@ -1,7 +1,7 @@
 /*
- * Fills a layout with copies of the source object and lets a caller supply refershItemFun to draw
+ * Fills a layout with copies of the source object and lets a caller supply refreshItemFun to draw
  * each one. SetCount sizes the children to a requested count by cloning or hiding them, then calls
- * Refersh. Refersh passes every active child together with its position among the active children.
+ * Refresh. Refresh passes every active child together with its position among the active children.
  * Children are only hidden, never destroyed, so later calls reuse them.
  */
 using System;
@@ -15,7 +15,7 @@ public class UIGrid : MonoBehaviour
 {
     public GameObject source;
 
-    public Action<GameObject, int> refershItemFun;
+    public Action<GameObject, int> refreshItemFun;
 
     public void Clear()
     {
@@ -69,7 +69,7 @@ public class UIGrid : MonoBehaviour
                 transform.GetChild(i).gameObject.SetActive(i < count);
             }
         }
-        Refersh();
+        Refresh();
     }
 
     private GameObject CreateItem()
@@ -81,10 +81,10 @@ public class UIGrid : MonoBehaviour
     }
 
 
-    public void RefershByIndex(int index) {
+    public void RefreshByIndex(int index) {
 
-        // Without a callback nothing is drawn, so refershItemFun must be set before SetCount.
-        if (refershItemFun == null)
+        // Without a callback nothing is drawn, so refreshItemFun must be set before SetCount.
+        if (refreshItemFun == null)
         {
             return;
         }
@@ -98,7 +98,7 @@ public class UIGrid : MonoBehaviour
             if (item.activeSelf)
             {
                 if (activeIndex == index) {
-                    refershItemFun(item, index);
+                    refreshItemFun(item, index);
                     return;
                 }
                 activeIndex++;
@@ -106,9 +106,9 @@ public class UIGrid : MonoBehaviour
         }
     }
 
-    public void Refersh()
+    public void Refresh()
     {
-        if (refershItemFun == null)
+        if (refreshItemFun == null)
         {
             return;
         }
@@ -121,7 +121,7 @@ public class UIGrid : MonoBehaviour
             {
                 // Hidden children are skipped without using up an index, so the callback always
                 // sees 0, 1, 2 and so on.
-                refershItemFun(item, activeIndex);
+                refreshItemFun(item, activeIndex);
                 activeIndex++;
             }
         }

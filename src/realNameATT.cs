@@ -237,12 +237,12 @@ public class realNameATT : MonoBehaviour {
             }
 
             //最后一位（寻求校验）验证
-            string[] arrVarifyCode = "1,0,x,9,8,7,6,5,4,3,2".Split(',');
+            string[] arrVerifyCode = "1,0,x,9,8,7,6,5,4,3,2".Split(',');
             string[] Wi = "7,9,10,5,8,4,2,1,6,3,7,9,10,5,8,4,2".Split(',');
             char[] Ai = strpid.Remove(17).ToCharArray();
             int sum = 0;
             // Weighted sum of the first 17 digits mod 11 picks the expected check character from
-            // arrVarifyCode.
+            // arrVerifyCode.
             for (int i = 0; i < 17; i++)
             {
                 sum += int.Parse(Wi[i]) * int.Parse(Ai[i].ToString());
@@ -250,7 +250,7 @@ public class realNameATT : MonoBehaviour {
             int y = -1;
             Math.DivRem(sum, 11, out y);
             // The last character is lowercased so X and x compare equal.
-            if (arrVarifyCode[y] != strpid.Substring(17, 1).ToLower())
+            if (arrVerifyCode[y] != strpid.Substring(17, 1).ToLower())
             {
                 Debug.Log("校验码不对");
                 return false;

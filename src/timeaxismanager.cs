@@ -43,12 +43,12 @@ public class timeaxismanager : MonoBehaviour
             // Turns elapsed seconds into the time left as m:s. With tlRecover 300 and 70 s passed,
             // 230 s is left, shown as "3:50".
             second = ConstantDataMgr.Instance.tlRecover - second;
-            int minite = (int)(second / 60d);
-            int ss = (int)second - minite * 60;
-            nextrecovetime = minite + ":" + ss;
-            if (DelegateMgr.refershlefttime != null)
+            int minute = (int)(second / 60d);
+            int ss = (int)second - minute * 60;
+            nextrecovetime = minute + ":" + ss;
+            if (DelegateMgr.refreshlefttime != null)
             {
-                DelegateMgr.refershlefttime();
+                DelegateMgr.refreshlefttime();
             }
         };
         if (StrengthData.nowstrength < ConstantDataMgr.Instance.palyEnergyMax)

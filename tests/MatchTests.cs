@@ -12,7 +12,7 @@ public class MatchTests
         GameRun run = new GameRun();
         run.Boot();
         FBData idle = new FBData { AiWordsTime = "999|999&0", AiBuffWordsTime = "999|999", AiBuffWordsRate = "0|0|0" };
-        foreach (Player p in MapMgr.Instance.players.Where(p => !p.isMianPlayer))
+        foreach (Player p in MapMgr.Instance.players.Where(p => !p.isMainPlayer))
         {
             ((Enemy)p).SetAiData(idle);
         }
@@ -108,7 +108,7 @@ public class MatchTests
         using (GameRun run = Race(situation != "countdown"))
         {
             Player me = run.MainPlayer;
-            Player enemy = MapMgr.Instance.players.First(p => !p.isMianPlayer);
+            Player enemy = MapMgr.Instance.players.First(p => !p.isMainPlayer);
             switch (situation)
             {
                 case "countdown":

@@ -265,7 +265,7 @@ public class MetaTests
             Singleton<LoadMgr>.Instance.LoadAsset("Effect/ef_confetti", o => again = o);
             Assert.True(first is GameObject && first == again);
             GameObject par = new GameObject("par");
-            LoadBoj fx = null;
+            LoadObj fx = null;
             Tools.PlayEffectByName("ef_confetti", new Vector3(1, 2, 3), Vector3.zero, par, 1, b => fx = b);
             Assert.True(fx.go.transform.parent == par.transform && fx.go.transform.position.y == 2);
             run.Step(1.1f);
@@ -283,12 +283,12 @@ public class MetaTests
             run.Step(0.1f);
             UIGrid grid = run.Page<PageGame>(UIType.PageGame).m_grid;
             string drawn = "";
-            grid.refershItemFun = (go, i) => drawn += i;
+            grid.refreshItemFun = (go, i) => drawn += i;
             Func<string> shown = () => string.Concat(Enumerable.Range(0, grid.transform.childCount).Select(i => grid.transform.GetChild(i).gameObject.activeSelf ? 1 : 0));
             grid.SetCount(2);
             grid.SetCount(1);
             Assert.Equal("10", shown());
-            grid.RefershByIndex(0);
+            grid.RefreshByIndex(0);
             grid.SetCount(3);
             Assert.Equal("0100012", drawn);
             Assert.Equal("111", shown());

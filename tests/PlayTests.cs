@@ -20,7 +20,7 @@ public class PlayTests
 
     private static Player[] Enemies()
     {
-        return MapMgr.Instance.players.Where(p => !p.isMianPlayer).ToArray();
+        return MapMgr.Instance.players.Where(p => !p.isMainPlayer).ToArray();
     }
 
     [Fact]
