@@ -8,7 +8,7 @@ public class AnimEvent : MonoBehaviour {
 	/// </summary>
 	public void Init () {
         anim = gameObject.GetComponent<Animator>();
-        AddAnimationEvent(anim, "jump", "JumpOver", 0.35f);
+        AddAnimationEvent(anim, AnimName.jump, "JumpOver", 0.35f);
 	}
 
     public void JumpOver() {

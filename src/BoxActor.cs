@@ -101,7 +101,7 @@ public class BoxActor : SceneObj
             
             GameObject mapgm = MonoSingleton<MapMgr>.Instance.gameObject;
 
-                Tools.PlayEffectByName("ef_box_disappear", boxPos, new Vector3(0, 0, 0), mapgm, 1.5f, null, false);
+                Tools.PlayEffectByName("ef_box_disappear", boxPos, Vector3.zero, mapgm, 1.5f, null, false);
                 if (config.funType == 1)
                 {
                     MonoSingleton<SoundMgr>.Instance.PlaySound(sound);
@@ -112,7 +112,7 @@ public class BoxActor : SceneObj
                     // normal box.
                     if (isUseSkill)
                     {
-                        Tools.PlayEffectByName("ef_player_explosion", boxPos, new Vector3(0, 0, 0), mapgm, 1.5f, null, false);
+                        Tools.PlayEffectByName("ef_player_explosion", boxPos, Vector3.zero, mapgm, 1.5f, null, false);
                         MonoSingleton<SoundMgr>.Instance.PlaySound(MusicName.bomb);
                     }
                     else

@@ -124,8 +124,7 @@ public class Enemy : Player
             }
         }
 
-        var flag = ClearBoxBy(nowWord);
-        if (!flag)
+        if (!ClearBoxBy(nowWord))
         {
             // A failed clear schedules the next attempt; success continues through ClearWordEnd.
             ToNextWord();

@@ -283,7 +283,7 @@ public class MainGuiMgr : MonoBehaviour
         string path = string.Format(uiPath, uIType.ToString());
         var createFun = new Action<GameObject>((go)=> {
             RectTransform rectTransform = go.GetComponent<RectTransform>();
-            rectTransform.localScale = new Vector3(1f, 1f, 1f);
+            rectTransform.localScale = Vector3.one;
             rectTransform.offsetMax = Vector2.zero;
             rectTransform.offsetMin = Vector2.zero;
             go.name = uIType.ToString();

@@ -98,7 +98,7 @@ public class MapMgr : MonoSingleton<MapMgr>
         string path = string.Format(playerPath, playerName);
         Singleton<LoadMgr>.Instance.LoadAsset(path, (UnityEngine.Object obj) =>
         {
-            var go = (obj as GameObject);
+            var go = obj as GameObject;
             go = Instantiate(go);
             go.transform.SetParent(createNode.transform);
             // A BoxCorl is added and Init runs only the first time a position is used; later runs

@@ -59,7 +59,7 @@ public class PageLoading : PageBase
 
     void Update() {
         if (isLoad) {
-            if (m_bar.fillAmount < (curVal)) {
+            if (m_bar.fillAmount < curVal) {
                 // The bar grows 0.02 per frame, so empty to full takes about 50 frames and never
                 // jumps, even when loading finishes at once.
                 m_bar.fillAmount += addVal;

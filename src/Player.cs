@@ -342,7 +342,7 @@ public class Player : Actor
                     fsm.StopFsm();
                     if (isMainPlayer)
                     {
-                        UnityEngine.Vector3 pos = transform.position;
+                        Vector3 pos = transform.position;
                         Tools.PlayEffectByName("ef_confetti", pos, Vector3.zero, MonoSingleton<MapMgr>.Instance.gameObject, -1);
                     }    
                 }

@@ -27,7 +27,7 @@ public class RecycleMgr : MonoSingleton<RecycleMgr>
     /// </summary>
     public void Recycle(string path, GameObject go)
     {
-        go.gameObject.SetActive(false);
+        go.SetActive(false);
         go.transform.SetParent(gameObject.transform);
         if (!rGoList.ContainsKey(path))
         {

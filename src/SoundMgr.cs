@@ -105,7 +105,7 @@ public class SoundMgr : MonoSingleton<SoundMgr>
 
         Singleton<LoadMgr>.Instance.LoadAsset(path, (UnityEngine.Object obj) =>
         {
-            var clip = (obj as AudioClip);
+            var clip = obj as AudioClip;
             if (!audioClip.ContainsKey(path))
             {
                 audioClip.Add(path, clip);

@@ -20,9 +20,9 @@ public class TipView : MonoBehaviour
     private void Awake()
     {
         // The three objects are templates for cloning and are never shown themselves.
-        error.gameObject.SetActive(false);
-        log.gameObject.SetActive(false);
-        wanted.gameObject.SetActive(false);
+        error.SetActive(false);
+        log.SetActive(false);
+        wanted.SetActive(false);
         rect = GetComponent<RectTransform>();
     }
 

@@ -48,12 +48,11 @@ public class Tools
     public static List<T> SerializeData<T>(SimpleJSON.JSONNode jsonData) where T : new()
     {
         List<T> list = new List<T>();
-        var par = jsonData;
-        for (int i = 0; i < par.Count; i++)
+        for (int i = 0; i < jsonData.Count; i++)
         {
             T t = new T();
             PropertyInfo[] pros = t.GetType().GetProperties();
-            var jsonField = par[i];
+            var jsonField = jsonData[i];
             foreach (var pro in pros)
             {
                 //值

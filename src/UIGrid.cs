@@ -94,7 +94,7 @@ public class UIGrid : MonoBehaviour
         int activeIndex = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
-            GameObject item = (transform.GetChild(i).gameObject);
+            GameObject item = transform.GetChild(i).gameObject;
             if (item.activeSelf)
             {
                 if (activeIndex == index) {
@@ -116,7 +116,7 @@ public class UIGrid : MonoBehaviour
         int activeIndex = 0;
         for (int i = 0; i < transform.childCount; i++)
         {
-            GameObject item = (transform.GetChild(i).gameObject);
+            GameObject item = transform.GetChild(i).gameObject;
             if (item.activeSelf)
             {
                 // Hidden children are skipped without using up an index, so the callback always

@@ -53,7 +53,7 @@ public class timeaxismanager : MonoBehaviour
         };
         if (StrengthData.nowstrength < ConstantDataMgr.Instance.palyEnergyMax)
         {
-            DateTime nowtime = System.DateTime.Now;
+            DateTime nowtime = DateTime.Now;
             // The first time energy is below max, the refill clock starts now.
             if (StrengthData.lastrecovetime == 0)
             {
@@ -111,7 +111,7 @@ public class timeaxismanager : MonoBehaviour
         var StrengthData = PlayerDataMgr.Instance.playerData.strengthdata;
         if (StrengthData.nowstrength >= ConstantDataMgr.Instance.palyEnergyMax)
         {
-            DateTime nowtime = System.DateTime.Now;
+            DateTime nowtime = DateTime.Now;
             StrengthData.lastrecovetime = nowtime.ToFileTime();
         }
 
@@ -156,7 +156,7 @@ public class timeaxismanager : MonoBehaviour
     /// </summary>
     public bool isinfinite()
     {
-        DateTime nowtime = System.DateTime.Now;
+        DateTime nowtime = DateTime.Now;
         var StrengthData = PlayerDataMgr.Instance.playerData.strengthdata;
         if (StrengthData.infinitestrengthstarttime != 0)
         {
@@ -182,7 +182,7 @@ public class timeaxismanager : MonoBehaviour
         if (StrengthData.infinitevideotime >= ConstantDataMgr.Instance.infiniteEnergyVideo)
         {
             StrengthData.infinitevideotime = 0;
-            DateTime nowtime = System.DateTime.Now;
+            DateTime nowtime = DateTime.Now;
             StrengthData.infinitestrengthstarttime = nowtime.ToFileTime();
             if (DelegateMgr.strengthchange != null)
             {
